@@ -1,0 +1,272 @@
+/*
+ * Class that controls the language system
+ */
+
+using System;
+using System.IO;
+using System.Xml.Serialization;
+using UnityEngine;
+using System.Collections.Generic;
+using UnityEngine.UI;
+
+#if UNITY_EDITOR
+#endif
+
+public class LanguageController : MonoBehaviour
+{
+	#region Properties
+	public string[] Languages
+	{
+		get
+		{
+			return _languages;
+		}
+	}
+
+	#region Variables
+	/// <summary>
+	/// All languages available in the XML.
+	/// </summary>
+	[SerializeField]
+	private string[] _languages;
+
+	/// <summary>
+	/// True if the system has to load the language of the system at the start of the app.
+	/// </summary>
+	[SerializeField]
+	private bool _loadSystemLanguage;
+
+	/// <summary>
+	/// The language that has to be loaded if system language was not found.
+	/// If the fallback language is invalid, the first one will be loaded.
+	/// </summary>
+	[SerializeField]
+	private string _fallbackLanguage;
+
+	private SortedDictionary<string, Text> _textComponents;
+	private List<TextObject> _textObjects;
+	#endregion
+	#endregion
+
+	#region MonoBehaviour Functions
+	//this function is called only once, at the start of the application, before the Start() funciton
+	private void Awake()
+	{
+		//if the controller has to load the language on start, load the system language
+		if (_loadSystemLanguage)
+		{
+			if (_languages.Length > 0)
+			{
+				//loop all the languages
+				foreach (string language in _languages)
+				{
+					//if the system language is in the array -> load it
+					if (language == Application.systemLanguage.ToString())
+					{
+						Debug.Log("[Language] Choosen system language: " + language);
+						LoadXml(language);
+						return;
+					}           
+				}
+
+				//else check if one of the languages equals the fallback, if so load it
+				foreach (string language in _languages)
+				{
+					//if the fallback language is in the array -> load it
+					if (language == _fallbackLanguage)
+					{
+						Debug.Log("[Language] Choosen fallback language: " + language);
+						LoadXml(language);
+						return;
+					}           
+				}
+
+				//if no language was found in the languages array, load the first one
+				Debug.Log("[Language] Choosen first language: " + _languages[0]);
+				LoadXml(_languages[0]);
+			}
+			else
+			{
+				Debug.LogError("[Language] No languages set.");
+			}
+		}
+	}
+	#endregion
+
+	#region Methods
+
+	#region Private Functions
+	/// <summary>
+	/// Searches all text components in the project and adds them to a sorted array.
+	/// </summary>
+	private void SearchTextComponents()
+	{
+		//reset the array
+		_textComponents = new SortedDictionary<string, Text>();
+
+		//loop all the text components in the entire project
+		Text[] textComponents = Resources.FindObjectsOfTypeAll(typeof(Text)) as Text[];
+		foreach(Text textComponent in textComponents)
+		{
+			//get the name
+			string name = textComponent.gameObject.name;
+
+			//check if the key exists
+			if(_textComponents.ContainsKey(name))
+			{
+				Debug.LogWarning("[Language] Got duplicate entry for \"" + name + "\".");
+			}
+			else
+			{
+				//add it to the array
+				_textComponents[name] = textComponent;             
+			}
+		}
+	}
+	#endregion
+	
+	#region Public Functions
+	/// <summary>
+	/// Load XML and parses all the translations to the text components.
+	/// </summary>
+	/// <param name="language">Language that has to be loaded.</param>
+	public void LoadXml(string language)
+	{
+		//load all the text components
+		SearchTextComponents();
+
+		//set the xml path
+		string xmlPath = Path.Combine(Application.streamingAssetsPath, "languages" + Path.DirectorySeparatorChar + "languages.xml");
+
+		//create the serializer
+		XmlSerializer deserializer = new XmlSerializer(typeof(List<TextObject>));
+
+		//the WWWForm object used to load text from a url
+		WWW wwwForm = new WWW(xmlPath);
+
+		//wait for the file to load
+		while(wwwForm.isDone == false)
+		{
+		}
+
+		//create a stream
+		var stream = new StringReader(wwwForm.text);
+
+		//deserialize the text objects
+		List<TextObject> textObjects = deserializer.Deserialize(stream) as List<TextObject>;
+
+		//close the reader
+		stream.Close();
+
+		//continue if the array contains objects
+		if(textObjects.Count > 0)
+		{
+			//check if the language is available
+			bool languageFound = false;
+			int languageId = 0;
+			for(int i = 0; i < textObjects[0].Translations.Count; i++)
+			{
+				//check if the language name equals the argument
+				if(textObjects[0].Translations[i].Language == language)
+				{
+					languageFound = true;
+					languageId = i;
+					break;
+				}
+			}
+
+			//if the language was not found, give an error and do not continue
+			if(languageFound == false)
+			{
+				Debug.LogError("[Language] Could not find language \"" + language + "\".");
+				return;
+			}
+			
+			//loop all the textobjects
+			foreach(TextObject textObject in textObjects)
+			{
+				//check if the text component exists
+				if(_textComponents.ContainsKey(textObject.Name) == false)
+				{
+					Debug.LogWarning("[Language] Could not find text component \"" + textObject.Name + "\".");
+					continue;
+				}
+
+				//update the text component with the right translation
+				_textComponents[textObject.Name].text = textObject.Translations[languageId].Translation;
+			}
+		}
+
+		Debug.Log("[Language] Loaded the language \"" + language + "\" from XML file.");
+	}
+	#endregion
+
+	#region Editor
+	/// <summary>
+	/// Generates an xml file from the current scene.
+	/// </summary>
+	public void GenerateXml()
+	{
+		
+	}
+
+	/// <summary>
+	/// Updates the xml file from the text elements in the current scene.
+	/// </summary>
+	public void UpdateXml()
+	{
+		
+	}
+
+	/// <summary>
+	/// Opens the language xml.
+	/// </summary>
+	public void OpenXmlFile()
+	{
+		
+	}
+
+	/// <summary>
+	/// Backups the old xml file.
+	/// </summary>
+	private void BackupOldXml()
+	{
+		//get the current time
+		DateTime now = DateTime.Now;
+
+		//get a string of the date
+		string date = String.Format("{0:yyyy'-'MM'-'dd HHmmss}", now);
+
+		//create the old path
+		string oldPath = Application.streamingAssetsPath + Path.DirectorySeparatorChar +
+			"languages" + Path.DirectorySeparatorChar +
+			"languages.xml";
+
+		//create the new path
+		string newPath = Application.dataPath + 
+			Path.DirectorySeparatorChar + "Scripts" + Path.DirectorySeparatorChar + 
+			"Language" + Path.DirectorySeparatorChar + 
+			"Backups" + Path.DirectorySeparatorChar +
+			"backup - " + date + ".xml";
+
+		//check if the directory exists
+		if(Directory.Exists(newPath) == false)
+		{
+			//create the directory if it does not exist
+			Directory.CreateDirectory(Path.GetDirectoryName(newPath));
+		}
+
+		//check if the file exists
+		if(File.Exists(oldPath) == false)
+		{
+			return;
+		}
+
+		//copy the file
+		File.Copy(oldPath, newPath);
+
+		Debug.Log("[Language] Created a backup for the old XML.");
+	}
+	#endregion
+	#endregion
+}

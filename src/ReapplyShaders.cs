@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ReapplyShaders : MonoBehaviour
+{
+	/// <summary>
+	/// Runs each time this component or its object becomes enabled.
+	/// </summary>
+	public void OnEnable()
+	{
+	}
+}
