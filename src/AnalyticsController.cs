@@ -60,7 +60,7 @@ public class AnalyticsController
 		_googleAnalytics.LogScreen(screenName);
 	}
 	
-	public void LogEvent(string eventCategory, string eventAction, string eventLabel, long value)
+	public void LogEvent(string eventCategory, string eventAction, string eventLabel, long value = 0)
     {
     	_googleAnalytics.LogEvent(eventCategory, eventAction, eventLabel, value);
     }

@@ -63,11 +63,11 @@ public class UISplash : MonoBehaviour {
     private void Update()
     {
         // The loader state is polled each frame until it reports something other than
-        // NotAvailable, and is acted on only once.
+        // Unknown, and is acted on only once.
         if(!_stateFound)
         {
             LoadAssetBundle.UpdateState state = _assetBundleLoader.DownloadAvailable();
-            if(state != LoadAssetBundle.UpdateState.NotAvailable)
+            if(state != LoadAssetBundle.UpdateState.Unknown)
             {
                 _stateFound = true;
                 if(state == LoadAssetBundle.UpdateState.Latest)

@@ -1,0 +1,18 @@
+// The start: builds the app's two scenes on the stand-in player and runs the typed commands, one a line.
+using System;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		using (App.Start(Settings.From(args)))
+		{
+			string line;
+			while (!UnityEngine.Player.Quitting && (line = Console.ReadLine()) != null)
+			{
+				if (!App.Command(line)) break;
+			}
+		}
+		return 0;
+	}
+}

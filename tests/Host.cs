@@ -1,0 +1,75 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Starts the app as the example does, on a fresh data folder and a copy of the sample server on a free port, and keeps its log.</summary>
+public sealed class Host : IDisposable
+{
+	public readonly string Data = Temp(), Server = Temp();
+	public readonly Settings Settings;
+	private readonly StringWriter _log = new StringWriter();
+	private readonly TextWriter _console = Console.Out;
+	private IDisposable _app;
+
+	public Host(Action<Host> prepare = null)
+	{
+		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+		free.Start();
+		Settings = new Settings { Data = Data, Server = Server, Port = ((IPEndPoint)free.LocalEndpoint).Port };
+		free.Stop();
+		foreach (string f in Directory.GetFiles(Path.Combine(App.Root, "stubs", "server")))
+			File.Copy(f, Path.Combine(Server, Path.GetFileName(f)), true);
+		ServerFile("bundles.xml", s => s.Replace(":8642/", ":" + Settings.Port + "/"));
+		Globals.APP_VERSION_ID = 1001;
+		prepare?.Invoke(this);
+		Console.SetOut(_log);
+		_app = App.Start(Settings);
+	}
+
+	private static string Temp() { return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "app-" + Guid.NewGuid().ToString("N"))).FullName; }
+
+	public void ServerFile(string name, Func<string, string> change)
+	{
+		string file = Path.Combine(Server, name);
+		if (File.Exists(file)) File.WriteAllText(file, change(File.ReadAllText(file)));
+	}
+
+	/// <summary>Starts again on the same data folder.</summary>
+	public void Restart()
+	{
+		_app.Dispose();
+		_app = App.Start(Settings);
+	}
+
+	public string Log { get { return _log.ToString(); } }
+	public void Do(params string[] commands) { foreach (string c in commands) App.Command(c); }
+	public static GameObject Find(string path) { return GameObject.Find(path); }
+	public static T Field<T>(object target, string name)
+	{
+		for (Type t = target.GetType(); t != null; t = t.BaseType)
+		{
+			var f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
+			if (f != null) return (T)f.GetValue(target);
+		}
+		throw new MissingFieldException(name);
+	}
+
+	/// <summary>The names of the active screens under Canvas.</summary>
+	public static string[] Screens()
+	{
+		return GameObject.Find("Canvas").transform.Cast<Transform>().Where(t => t.gameObject.activeSelf && new[] { "Splash", "Tutorial", "Scanner" }.Contains(t.name)).Select(t => t.name).ToArray();
+	}
+
+	public void Dispose()
+	{
+		Console.SetOut(_console);
+		_app.Dispose();
+		Globals.APP_VERSION_ID = 1001;
+		foreach (string d in new[] { Data, Server }) Directory.Delete(d, true);
+	}
+}
