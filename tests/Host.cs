@@ -48,6 +48,7 @@ public sealed class Host : IDisposable
 
 	public string Log { get { return _log.ToString(); } }
 	public void Do(params string[] commands) { foreach (string c in commands) App.Command(c); }
+	public LoadAssetBundle Loader() { return GameObject.Find("Loader").GetComponent<LoadAssetBundle>(); }
 	public static GameObject Find(string path) { return GameObject.Find(path); }
 	public static T Field<T>(object target, string name)
 	{
