@@ -48,6 +48,12 @@ public sealed class Host : IDisposable
 
 	public string Log { get { return _log.ToString(); } }
 	public void Do(params string[] commands) { foreach (string c in commands) App.Command(c); }
+	/// <summary>Loads, opens the scanner, shows the sample page to the camera and tracks it until scanned.</summary>
+	public void Scan()
+	{
+		Do("wait 2", "tap Tutorial PlayButtonEvent", "frame " + Path.Combine(App.Root, "example", "page.png"), "track page1", "wait 4");
+	}
+
 	public LoadAssetBundle Loader() { return GameObject.Find("Loader").GetComponent<LoadAssetBundle>(); }
 	public static GameObject Find(string path) { return GameObject.Find(path); }
 	public static T Field<T>(object target, string name)

@@ -179,14 +179,19 @@ namespace UnityEngine
 	public class Texture2D : Texture
 	{
 		private Color32[] _pixels;
+		private bool _opaque; // RGB24 keeps no alpha: it reads as 1
 
 		public Texture2D(int width, int height) { Resize(width, height); }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) {}
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { _opaque = format == TextureFormat.RGB24; }
 		private void Resize(int w, int h) { width = w; height = h; _pixels = new Color32[w * h]; }
 
 		public Color32[] GetPixels32() { return (Color32[])_pixels.Clone(); }
-		public void SetPixels(Color[] colors) { for (int i = 0; i < _pixels.Length; i++) _pixels[i] = colors[i]; }
-		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) _pixels[y * width + x] = c; }
+		public void SetPixels(Color[] colors) { for (int i = 0; i < _pixels.Length; i++) SetPixel(i % width, i / width, colors[i]); }
+		public void SetPixel(int x, int y, Color c)
+		{
+			if (_opaque) c.a = 1;
+			if (x >= 0 && y >= 0 && x < width && y < height) _pixels[y * width + x] = c;
+		}
 		/// <summary>Coordinates outside the texture wrap around.</summary>
 		public Color GetPixel(int x, int y) { return _pixels[(int)Mathf.Repeat(y, height) * width + (int)Mathf.Repeat(x, width)]; }
 		public void Apply() {}
