@@ -40,6 +40,16 @@ public class Helpers {
 	public static bool TouchEndedOnCollider(Camera camera, Collider collider)
 	{
 		bool touched = false;
+		// Only a touch that ended this frame counts, where its ray through the camera hits the collider.
+		for(int i = 0; i < Input.touchCount; i++)
+		{
+			Touch touch = Input.GetTouch(i);
+			RaycastHit hit;
+			if(touch.phase == TouchPhase.Ended && collider.Raycast(camera.ScreenPointToRay(touch.position), out hit, Mathf.Infinity))
+			{
+				touched = true;
+			}
+		}
 		return touched;
 	}
 	
