@@ -123,26 +123,25 @@ public class LanguageController : MonoBehaviour
 			}
 		}
 	}
-	#endregion
-	
-	#region Public Functions
+
 	/// <summary>
-	/// Load XML and parses all the translations to the text components.
+	/// The path of the language xml.
 	/// </summary>
-	/// <param name="language">Language that has to be loaded.</param>
-	public void LoadXml(string language)
+	private static string XmlPath
 	{
-		//load all the text components
-		SearchTextComponents();
+		get { return Path.Combine(Application.streamingAssetsPath, "languages" + Path.DirectorySeparatorChar + "languages.xml"); }
+	}
 
-		//set the xml path
-		string xmlPath = Path.Combine(Application.streamingAssetsPath, "languages" + Path.DirectorySeparatorChar + "languages.xml");
-
+	/// <summary>
+	/// Reads all the text objects from the language xml.
+	/// </summary>
+	private List<TextObject> ReadXml()
+	{
 		//create the serializer
 		XmlSerializer deserializer = new XmlSerializer(typeof(List<TextObject>));
 
 		//the WWWForm object used to load text from a url
-		WWW wwwForm = new WWW(xmlPath);
+		WWW wwwForm = new WWW(XmlPath);
 
 		//wait for the file to load
 		while(wwwForm.isDone == false)
@@ -157,6 +156,53 @@ public class LanguageController : MonoBehaviour
 
 		//close the reader
 		stream.Close();
+
+		return textObjects;
+	}
+
+	/// <summary>
+	/// Writes the text objects to the language xml.
+	/// </summary>
+	private void WriteXml(List<TextObject> textObjects)
+	{
+		XmlSerializer serializer = new XmlSerializer(typeof(List<TextObject>));
+		using(StreamWriter writer = new StreamWriter(XmlPath))
+		{
+			serializer.Serialize(writer, textObjects);
+		}
+	}
+
+	/// <summary>
+	/// A text object for the text component, with its current text in every language.
+	/// </summary>
+	private TextObject CreateTextObject(string name, Text textComponent)
+	{
+		TextObject textObject = new TextObject();
+		textObject.Name = name;
+		textObject.Translations = new List<TranslationObject>();
+		foreach(string language in _languages)
+		{
+			TranslationObject translation = new TranslationObject();
+			translation.Language = language;
+			translation.Translation = textComponent.text;
+			textObject.Translations.Add(translation);
+		}
+		return textObject;
+	}
+	#endregion
+	
+	#region Public Functions
+	/// <summary>
+	/// Load XML and parses all the translations to the text components.
+	/// </summary>
+	/// <param name="language">Language that has to be loaded.</param>
+	public void LoadXml(string language)
+	{
+		//load all the text components
+		SearchTextComponents();
+
+		//read the text objects
+		List<TextObject> textObjects = ReadXml();
 
 		//continue if the array contains objects
 		if(textObjects.Count > 0)
@@ -207,7 +253,17 @@ public class LanguageController : MonoBehaviour
 	/// </summary>
 	public void GenerateXml()
 	{
-		
+		BackupOldXml();
+		SearchTextComponents();
+
+		List<TextObject> textObjects = new List<TextObject>();
+		foreach(KeyValuePair<string, Text> textComponent in _textComponents)
+		{
+			textObjects.Add(CreateTextObject(textComponent.Key, textComponent.Value));
+		}
+
+		WriteXml(textObjects);
+		Debug.Log("[Language] Generated the XML file with " + textObjects.Count + " text objects.");
 	}
 
 	/// <summary>
@@ -215,7 +271,21 @@ public class LanguageController : MonoBehaviour
 	/// </summary>
 	public void UpdateXml()
 	{
-		
+		BackupOldXml();
+		SearchTextComponents();
+
+		//keep every entry of the file and add the text components it lacks
+		List<TextObject> textObjects = ReadXml();
+		foreach(KeyValuePair<string, Text> textComponent in _textComponents)
+		{
+			if(textObjects.Exists(textObject => textObject.Name == textComponent.Key) == false)
+			{
+				textObjects.Add(CreateTextObject(textComponent.Key, textComponent.Value));
+			}
+		}
+
+		WriteXml(textObjects);
+		Debug.Log("[Language] Updated the XML file to " + textObjects.Count + " text objects.");
 	}
 
 	/// <summary>
@@ -223,7 +293,7 @@ public class LanguageController : MonoBehaviour
 	/// </summary>
 	public void OpenXmlFile()
 	{
-		
+		Application.OpenURL("file://" + XmlPath);
 	}
 
 	/// <summary>

@@ -10,7 +10,7 @@ using UnityEngine;
 /// <summary>Starts the app as the example does, on a fresh data folder and a copy of the sample server on a free port, and keeps its log.</summary>
 public sealed class Host : IDisposable
 {
-	public readonly string Data = Temp(), Server = Temp();
+	public readonly string Data = Temp(), Server = Temp(), Streaming = Temp();
 	public readonly Settings Settings;
 	private readonly StringWriter _log = new StringWriter();
 	private readonly TextWriter _console = Console.Out;
@@ -20,10 +20,12 @@ public sealed class Host : IDisposable
 	{
 		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 		free.Start();
-		Settings = new Settings { Data = Data, Server = Server, Port = ((IPEndPoint)free.LocalEndpoint).Port };
+		Settings = new Settings { Data = Data, Server = Server, StreamingAssets = Streaming, Port = ((IPEndPoint)free.LocalEndpoint).Port };
 		free.Stop();
 		foreach (string f in Directory.GetFiles(Path.Combine(App.Root, "stubs", "server")))
 			File.Copy(f, Path.Combine(Server, Path.GetFileName(f)), true);
+		Directory.CreateDirectory(Path.Combine(Streaming, "languages"));
+		File.Copy(Path.Combine(App.Root, "src", "StreamingAssets", "languages", "languages.xml"), LanguageFile);
 		ServerFile("bundles.xml", s => s.Replace(":8642/", ":" + Settings.Port + "/"));
 		Globals.APP_VERSION_ID = 1001;
 		prepare?.Invoke(this);
@@ -46,6 +48,7 @@ public sealed class Host : IDisposable
 		_app = App.Start(Settings);
 	}
 
+	public string LanguageFile { get { return Path.Combine(Streaming, "languages", "languages.xml"); } }
 	public string Log { get { return _log.ToString(); } }
 	public void Do(params string[] commands) { foreach (string c in commands) App.Command(c); }
 	/// <summary>Loads, opens the scanner, shows the sample page to the camera and tracks it until scanned.</summary>
@@ -77,6 +80,6 @@ public sealed class Host : IDisposable
 		Console.SetOut(_console);
 		_app.Dispose();
 		Globals.APP_VERSION_ID = 1001;
-		foreach (string d in new[] { Data, Server }) Directory.Delete(d, true);
+		foreach (string d in new[] { Data, Server, Streaming }) Directory.Delete(d, true);
 	}
 }
