@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 
-public enum HttpMethod { GET, POST, DELETE }
+public enum HttpMethod { POST }
 
 public class FBResult
 {

@@ -167,7 +167,7 @@ namespace UnityEngine
 		public float GetFloat(string name) { return _values.TryGetValue(name, out object v) ? (float)v : 0; }
 	}
 
-	public enum TextureFormat { ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
+	public enum TextureFormat { RGB24 = 3, ARGB32 = 5 }
 
 	public class Texture : Object
 	{
@@ -238,7 +238,6 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		public byte[] bytes { get; internal set; }
-		public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
 	}
 
 	/// <summary>The screen shows the camera's picture, black until the host gives one.</summary>

@@ -16,10 +16,10 @@ namespace UnityEngine
 	public class AddComponentMenu : Attribute { public AddComponentMenu(string menu, int order = 0) {} }
 
 	public enum KeyCode { None = 0, Escape = 27 }
-	public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum RuntimePlatform { Android = 11 }
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 	public enum SystemLanguage { Chinese = 6, Dutch = 9, English = 10, French = 14, German = 15, Italian = 21, Japanese = 22, Spanish = 34, Unknown = 42 }
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+	public enum PrimitiveType { Quad = 5 }
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
 	public class YieldInstruction {}
@@ -198,14 +198,12 @@ namespace UnityEngine
 		public string error { get; private set; }
 		public bool isDone { get { return true; } }
 		public float progress { get { return 1; } }
-		public string url { get; private set; }
 		public string text { get { return bytes == null ? "" : Encoding.UTF8.GetString(bytes); } }
 		public AssetBundle assetBundle { get { return _bundle ?? (error == null && bytes != null ? _bundle = AssetBundle.Open(bytes) : null); } }
 
 		private WWW() {}
 		public WWW(string url)
 		{
-			this.url = url;
 			try
 			{
 				if (url.StartsWith("http://") || url.StartsWith("https://"))
@@ -224,12 +222,12 @@ namespace UnityEngine
 		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc)
 		{
 			string file = Caching.FileOf(url, version);
-			if (File.Exists(file)) return new WWW { url = url, bytes = File.ReadAllBytes(file) };
+			if (File.Exists(file)) return new WWW { bytes = File.ReadAllBytes(file) };
 			WWW www = new WWW(url);
 			if (www.error != null) return www;
 			uint actual = System.IO.Hashing.Crc32.HashToUInt32(www.bytes);
 			if (crc != 0 && actual != crc)
-				return new WWW { url = url, error = "CRC Mismatch. Provided " + crc + ", calculated " + actual + " from data. Will not load AssetBundle '" + url + "'" };
+				return new WWW { error = "CRC Mismatch. Provided " + crc + ", calculated " + actual + " from data. Will not load AssetBundle '" + url + "'" };
 			Directory.CreateDirectory(Path.GetDirectoryName(file));
 			File.WriteAllBytes(file, www.bytes);
 			return www;
