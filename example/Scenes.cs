@@ -132,16 +132,19 @@ public static class Scenes
 		return a;
 	}
 
+	/// <summary>A serialized field of the object's class or a base class.</summary>
+	public static System.Reflection.FieldInfo Field(object target, string name)
+	{
+		System.Reflection.FieldInfo f = null;
+		for (Type t = target.GetType(); f == null; t = t.BaseType)
+			f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+		return f;
+	}
+
 	/// <summary>Sets serialized fields, given as name and value pairs, as the scene file would.</summary>
 	public static T Set<T>(T target, params object[] fields)
 	{
-		for (int i = 0; i < fields.Length; i += 2)
-		{
-			System.Reflection.FieldInfo f = null;
-			for (Type t = target.GetType(); f == null; t = t.BaseType)
-				f = t.GetField((string)fields[i], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
-			f.SetValue(target, fields[i + 1]);
-		}
+		for (int i = 0; i < fields.Length; i += 2) Field(target, (string)fields[i]).SetValue(target, fields[i + 1]);
 		return target;
 	}
 }

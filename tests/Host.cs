@@ -59,15 +59,7 @@ public sealed class Host : IDisposable
 
 	public LoadAssetBundle Loader() { return GameObject.Find("Loader").GetComponent<LoadAssetBundle>(); }
 	public static GameObject Find(string path) { return GameObject.Find(path); }
-	public static T Field<T>(object target, string name)
-	{
-		for (Type t = target.GetType(); t != null; t = t.BaseType)
-		{
-			var f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
-			if (f != null) return (T)f.GetValue(target);
-		}
-		throw new MissingFieldException(name);
-	}
+	public static T Field<T>(object target, string name) { return (T)Scenes.Field(target, name).GetValue(target); }
 
 	/// <summary>The names of the active screens under Canvas.</summary>
 	public static string[] Screens()
