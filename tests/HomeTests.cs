@@ -6,7 +6,6 @@ using Vuforia;
 
 public class HomeTests
 {
-	private static bool Active(string path) { return Host.Find(path) != null; }
 
 	[Fact]
 	public void NewerMinorVersionOnTheServerShowsTheUpdateBoxAndLoadsNothing()
@@ -14,7 +13,7 @@ public class HomeTests
 		using (Host host = new Host(h => File.WriteAllText(Path.Combine(h.Server, "version.txt"), "1.9")))
 		{
 			host.Do("wait 3");
-			Assert.True(Active("Canvas/Splash/UpdateBox"));
+			Assert.True(Host.Active("Canvas/Splash/UpdateBox"));
 			Assert.DoesNotContain("[Loader]", host.Log);
 		}
 	}
@@ -25,12 +24,12 @@ public class HomeTests
 		using (Host host = new Host(h => h.Settings.Network = NetworkReachability.NotReachable))
 		{
 			host.Do("wait 1");
-			Assert.True(Active("Canvas/Splash/NoDataBox"));
+			Assert.True(Host.Active("Canvas/Splash/NoDataBox"));
 			Assert.DoesNotContain("[Loader]", host.Log);
 			host.Do("tap Splash OpenStorePage");
 			Assert.Contains("[Application] OpenURL https://play.google.com/", host.Log);
 			host.Do("network wifi", "tap Splash RetryConnection", "wait 2");
-			Assert.False(Active("Canvas/Splash/NoDataBox"));
+			Assert.False(Host.Active("Canvas/Splash/NoDataBox"));
 			Assert.Equal(new[] { "Tutorial" }, Host.Screens());
 		}
 	}
@@ -64,7 +63,7 @@ public class HomeTests
 		using (Host host = new Host(h => h.Settings.Network = NetworkReachability.ReachableViaCarrierDataNetwork))
 		{
 			host.Do("wait 1");
-			Assert.True(Active("Canvas/Splash/InternetBox"));
+			Assert.True(Host.Active("Canvas/Splash/InternetBox"));
 			Assert.Null(Host.Find("ImageTargets/page1"));
 			host.Do("tap Splash StartLoading true", "wait 1");
 			Assert.True(File.Exists(Path.Combine(host.Data, "Pages.xml")) && File.Exists(Path.Combine(host.Data, "Pages.dat")));

@@ -54,11 +54,14 @@ public sealed class Host : IDisposable
 	/// <summary>Loads, opens the scanner, shows the sample page to the camera and tracks it until scanned.</summary>
 	public void Scan()
 	{
-		Do("wait 2", "tap Tutorial PlayButtonEvent", "frame " + Path.Combine(App.Root, "example", "page.png"), "track page1", "wait 4");
+		Do("wait 2", "tap Tutorial PlayButtonEvent", PageFrame, "track page1", "wait 4");
 	}
 
 	public LoadAssetBundle Loader() { return GameObject.Find("Loader").GetComponent<LoadAssetBundle>(); }
+	/// <summary>The command that shows the sample page to the camera.</summary>
+	public static readonly string PageFrame = "frame " + Path.Combine(App.Root, "example", "page.png");
 	public static GameObject Find(string path) { return GameObject.Find(path); }
+	public static bool Active(string path) { return GameObject.Find(path) != null; }
 	public static T Field<T>(object target, string name) { return (T)Scenes.Field(target, name).GetValue(target); }
 
 	/// <summary>The names of the active screens under Canvas.</summary>

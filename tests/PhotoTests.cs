@@ -6,7 +6,6 @@ using UnityEngine.UI;
 
 public class PhotoTests
 {
-	private static bool Active(string path) { return Host.Find(path) != null; }
 	private static string[] Gallery(Host host) { string g = Path.Combine(host.Data, "gallery"); return Directory.Exists(g) ? Directory.GetFiles(g) : new string[0]; }
 
 	[Fact]
@@ -16,12 +15,12 @@ public class PhotoTests
 		{
 			host.Scan();
 			host.Do("tap Scanner PhotoButtonEvent");
-			Assert.True(Active("Canvas/Scanner/Flash"));
+			Assert.True(Host.Active("Canvas/Scanner/Flash"));
 			Assert.True(Host.Field<AudioSource>(Host.Find("Audio").GetComponent<AudioController>(), "_cameraCaptureSource").isPlaying);
 			host.Do("wait 1");
-			Assert.False(Active("Canvas/Scanner/Flash") || Active("Canvas/Scanner/PreviewDialog"));
+			Assert.False(Host.Active("Canvas/Scanner/Flash") || Host.Active("Canvas/Scanner/PreviewDialog"));
 			host.Do("wait 0.3");
-			Assert.True(Active("Canvas/Scanner/PreviewDialog"));
+			Assert.True(Host.Active("Canvas/Scanner/PreviewDialog"));
 			Texture2D shot = Host.Find("Canvas").GetComponent<UIController>().ScreenShot;
 			Assert.Same(shot, Host.Find("Canvas/Scanner/PreviewDialog/PreviewImage").GetComponent<RawImage>().texture);
 
@@ -43,7 +42,7 @@ public class PhotoTests
 		{
 			host.Do("wait 2", "tap Tutorial PlayButtonEvent", "tap Scanner PhotoButtonEvent", "wait 2");
 			Assert.Empty(Gallery(host));
-			Assert.False(Active("Canvas/Scanner/Flash") || Active("Canvas/Scanner/PreviewDialog"));
+			Assert.False(Host.Active("Canvas/Scanner/Flash") || Host.Active("Canvas/Scanner/PreviewDialog"));
 		}
 	}
 
@@ -55,16 +54,16 @@ public class PhotoTests
 			host.Scan();
 			host.Do("tap Scanner PhotoButtonEvent", "wait 1.5", "network none", "tap Scanner ShareButtonEvent");
 			Assert.Contains("Share failed", host.Log);
-			Assert.True(Active("Canvas/Scanner/PreviewDialog/PreviewShare"));
-			Assert.False(Active("Canvas/Scanner/PreviewDialog/PreviewShareOk"));
+			Assert.True(Host.Active("Canvas/Scanner/PreviewDialog/PreviewShare"));
+			Assert.False(Host.Active("Canvas/Scanner/PreviewDialog/PreviewShareOk"));
 
 			host.Do("network wifi", "tap Scanner ShareButtonEvent");
 			string posts = Path.Combine(host.Data, "facebook");
 			Assert.Contains("message: ", File.ReadAllText(Path.Combine(posts, "1.txt")));
 			Assert.EndsWith(" page1", File.ReadAllText(Path.Combine(posts, "1.txt")));
 			Assert.Equal(File.ReadAllBytes(Assert.Single(Gallery(host))), File.ReadAllBytes(Path.Combine(posts, "1-photo.jpg")));
-			Assert.False(Active("Canvas/Scanner/PreviewDialog/PreviewShare"));
-			Assert.True(Active("Canvas/Scanner/PreviewDialog/PreviewShareOk"));
+			Assert.False(Host.Active("Canvas/Scanner/PreviewDialog/PreviewShare"));
+			Assert.True(Host.Active("Canvas/Scanner/PreviewDialog/PreviewShareOk"));
 		}
 	}
 
@@ -96,7 +95,7 @@ public class PhotoTests
 			host.Do("track page1");
 			Assert.False(Host.Find("ImageTargets").transform.FindChild("page1/page1").gameObject.activeSelf);
 			host.Do("wait 4");
-			Assert.True(Active("ImageTargets/page1/page1"));
+			Assert.True(Host.Active("ImageTargets/page1/page1"));
 		}
 	}
 }

@@ -5,7 +5,6 @@ using QCARBehaviour = Vuforia.QCARBehaviour;
 
 public class ScannerTests
 {
-	private static bool Active(string path) { return Host.Find(path) != null; }
 	private static GameObject Prefab() { return Host.Find("ImageTargets").transform.FindChild("page1/page1").gameObject; }
 	private static Texture2D Page() { return (Texture2D)Prefab().transform.FindChild("Model").GetComponent<MeshRenderer>().materials[0].mainTexture; }
 	private static QCARBehaviour Camera() { return Object.FindObjectOfType<QCARBehaviour>(); }
@@ -16,18 +15,18 @@ public class ScannerTests
 		using (Host host = new Host())
 		{
 			host.Do("wait 2");
-			Assert.True(Active("Canvas/Tutorial/Slide1"));
-			Assert.False(Active("Canvas/Tutorial/PrevButton") || Active("Canvas/Tutorial/PlayButton"));
+			Assert.True(Host.Active("Canvas/Tutorial/Slide1"));
+			Assert.False(Host.Active("Canvas/Tutorial/PrevButton") || Host.Active("Canvas/Tutorial/PlayButton"));
 			host.Do("tap Tutorial NextSlide");
-			Assert.True(Active("Canvas/Tutorial/Slide2") && Active("Canvas/Tutorial/PrevButton"));
-			Assert.False(Active("Canvas/Tutorial/PlayButton"));
+			Assert.True(Host.Active("Canvas/Tutorial/Slide2") && Host.Active("Canvas/Tutorial/PrevButton"));
+			Assert.False(Host.Active("Canvas/Tutorial/PlayButton"));
 			host.Do("tap Tutorial NextSlide");
-			Assert.True(Active("Canvas/Tutorial/PlayButton"));
-			Assert.False(Active("Canvas/Tutorial/NextButton"));
+			Assert.True(Host.Active("Canvas/Tutorial/PlayButton"));
+			Assert.False(Host.Active("Canvas/Tutorial/NextButton"));
 
 			host.Restart();
 			host.Do("wait 2");
-			Assert.True(Active("Canvas/Tutorial/Slide1") && Active("Canvas/Tutorial/PlayButton"));
+			Assert.True(Host.Active("Canvas/Tutorial/Slide1") && Host.Active("Canvas/Tutorial/PlayButton"));
 			host.Do("tap Tutorial PlayButtonEvent");
 			Assert.Equal(new[] { "Scanner" }, Host.Screens());
 			host.Do("key escape");
@@ -45,13 +44,13 @@ public class ScannerTests
 			host.Do("wait 2", "tap Tutorial PlayButtonEvent");
 			Assert.True(Camera().enabled);
 			host.Do("wait 5.1");
-			Assert.True(Active("Canvas/Scanner/XanderHint"));
-			Assert.False(Active("Canvas/Scanner/HintDialog"));
+			Assert.True(Host.Active("Canvas/Scanner/XanderHint"));
+			Assert.False(Host.Active("Canvas/Scanner/HintDialog"));
 			host.Do("wait 0.5");
-			Assert.True(Active("Canvas/Scanner/HintDialog"));
+			Assert.True(Host.Active("Canvas/Scanner/HintDialog"));
 
-			host.Do("frame " + System.IO.Path.Combine(App.Root, "example", "page.png"), "track page1", "wait 0.3");
-			Assert.False(Active("Canvas/Scanner/HintDialog") || Active("Canvas/Scanner/XanderHint"));
+			host.Do(Host.PageFrame, "track page1", "wait 0.3");
+			Assert.False(Host.Active("Canvas/Scanner/HintDialog") || Host.Active("Canvas/Scanner/XanderHint"));
 			Assert.Equal(TargetQuality.Full, Host.Field<TargetQuality>(Host.Find("Canvas/Scanner").GetComponent<UIViewfinder>(), "_viewfinderStatus"));
 			Assert.Equal(Color.green.g, Host.Find("Canvas/Scanner/Viewfinder").GetComponent<Image>().color.g);
 
@@ -76,12 +75,12 @@ public class ScannerTests
 			Assert.Equal(new Color32(40, 60, 220, 255), (Color32)page.GetPixel(256, 256));
 			Assert.Equal(new Color32(240, 220, 40, 255), (Color32)page.GetPixel(768, 256));
 			Assert.True(Prefab().activeSelf);
-			Assert.True(Active("Canvas/Scanner/PhotoButton"));
+			Assert.True(Host.Active("Canvas/Scanner/PhotoButton"));
 
 			host.Do("lose page1");
 			Assert.False(Prefab().activeSelf);
-			Assert.True(Active("Canvas/Scanner/PhotoButtonIdle"));
-			Assert.False(Active("Canvas/Scanner/PhotoButton"));
+			Assert.True(Host.Active("Canvas/Scanner/PhotoButtonIdle"));
+			Assert.False(Host.Active("Canvas/Scanner/PhotoButton"));
 			host.Do("track page1");
 			Assert.True(Prefab().activeSelf);
 			Assert.Same(page, Page());
@@ -93,7 +92,7 @@ public class ScannerTests
 	{
 		using (Host host = new Host())
 		{
-			host.Do("wait 2", "tap Tutorial PlayButtonEvent", "frame " + System.IO.Path.Combine(App.Root, "example", "page.png"), "track page1", "wait 1.5");
+			host.Do("wait 2", "tap Tutorial PlayButtonEvent", Host.PageFrame, "track page1", "wait 1.5");
 			Assert.True(Host.Find("ImageTargets/page1/Rainbow Effect") != null);
 			host.Do("lose page1", "wait 3");
 			Assert.False(Prefab().activeSelf);

@@ -169,7 +169,11 @@ namespace UnityEngine
 				{
 					Transform t = root.transform;
 					foreach (string part in f[0].Split('/').Where(p => p != "."))
-						t = t.FindChild(part) ?? new GameObject(part).transform.Also(c => c.SetParent(t, false));
+					{
+						Transform child = t.FindChild(part);
+						if (child == null) { child = new GameObject(part).transform; child.SetParent(t, false); }
+						t = child;
+					}
 					Component c = t.gameObject.AddComponent(typeof(Object).Assembly.GetType("UnityEngine." + f[1], true));
 					if (c is Renderer r && f.Length > 2) r.sharedMaterials = new[] { new Material(Shader.Find("Diffuse")) { name = f[2] } };
 				}
@@ -177,8 +181,6 @@ namespace UnityEngine
 			}
 			finally { Player.loadingAsset = false; }
 		}
-
-		private static Transform Also(this Transform t, Action<Transform> a) { a(t); return t; }
 	}
 
 	public sealed class WWWForm
