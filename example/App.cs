@@ -84,7 +84,11 @@ public static class App
 		{
 			case "wait": Player.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); return true;
 			case "quit": return false;
-			case "screen": Print(GameObject.Find("Canvas").transform, 0); return true;
+			case "screen":
+				GameObject canvas = GameObject.Find("Canvas");
+				if (canvas == null) Console.WriteLine("No Canvas yet");
+				else Print(canvas.transform, 0);
+				return true;
 			case "tap":
 				GameObject target = GameObject.Find(arg);
 				if (target == null) Console.WriteLine("No active object " + arg);
@@ -95,6 +99,7 @@ public static class App
 			case "frame":
 				Texture2D picture = new Texture2D(1, 1);
 				if (picture.LoadImage(File.ReadAllBytes(arg))) Screen.SetPicture(picture.width, picture.height, picture.GetPixels32());
+				else Console.WriteLine(arg + " is no picture");
 				break;
 			case "track":
 			case "lose":

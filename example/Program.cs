@@ -10,7 +10,14 @@ public static class Program
 			string line;
 			while (!UnityEngine.Player.Quitting && (line = Console.ReadLine()) != null)
 			{
-				if (!App.Command(line)) break;
+				try
+				{
+					if (!App.Command(line)) break;
+				}
+				catch (Exception e)
+				{
+					Console.WriteLine(line + ": " + e.Message);
+				}
 			}
 		}
 		return 0;

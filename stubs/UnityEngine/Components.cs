@@ -207,7 +207,7 @@ namespace UnityEngine
 
 		public bool LoadImage(byte[] data)
 		{
-			using (SKBitmap bmp = SKBitmap.Decode(data))
+			using (SKBitmap bmp = SKBitmap.DecodeBounds(data).IsEmpty ? null : SKBitmap.Decode(data))
 			{
 				if (bmp == null) return false;
 				Resize(bmp.Width, bmp.Height);
