@@ -207,7 +207,8 @@ namespace UnityEngine
 
 		public bool LoadImage(byte[] data)
 		{
-			using (SKBitmap bmp = SKBitmap.DecodeBounds(data).IsEmpty ? null : SKBitmap.Decode(data))
+			using (SKCodec codec = SKCodec.Create(new SKMemoryStream(data)))
+			using (SKBitmap bmp = codec == null ? null : SKBitmap.Decode(codec))
 			{
 				if (bmp == null) return false;
 				Resize(bmp.Width, bmp.Height);
