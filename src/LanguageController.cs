@@ -133,23 +133,32 @@ public class LanguageController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Reads all the text objects from the language xml.
+	/// Reads all the text objects from the language xml, null if it could not be read.
 	/// </summary>
 	private List<TextObject> ReadXml()
 	{
 		//create the serializer
 		XmlSerializer deserializer = new XmlSerializer(typeof(List<TextObject>));
 
-		//the WWWForm object used to load text from a url
-		WWW wwwForm = new WWW(XmlPath);
+		//the WWWForm object used to load text from a url, only Android's path holds its own scheme
+		WWW wwwForm = new WWW(Application.platform == RuntimePlatform.Android ? XmlPath : "file://" + XmlPath);
 
 		//wait for the file to load
 		while(wwwForm.isDone == false)
 		{
 		}
 
+		//stop if the file could not be read
+		if(!string.IsNullOrEmpty(wwwForm.error))
+		{
+			Debug.LogError("[Language] Could not read the XML file: " + wwwForm.error);
+			wwwForm.Dispose();
+			return null;
+		}
+
 		//create a stream
 		var stream = new StringReader(wwwForm.text);
+		wwwForm.Dispose();
 
 		//deserialize the text objects
 		List<TextObject> textObjects = deserializer.Deserialize(stream) as List<TextObject>;
@@ -203,6 +212,7 @@ public class LanguageController : MonoBehaviour
 
 		//read the text objects
 		List<TextObject> textObjects = ReadXml();
+		if(textObjects == null) return;
 
 		//continue if the array contains objects
 		if(textObjects.Count > 0)
@@ -235,6 +245,13 @@ public class LanguageController : MonoBehaviour
 				if(_textComponents.ContainsKey(textObject.Name) == false)
 				{
 					Debug.LogWarning("[Language] Could not find text component \"" + textObject.Name + "\".");
+					continue;
+				}
+
+				//check if the text object has the language
+				if(textObject.Translations.Count <= languageId)
+				{
+					Debug.LogWarning("[Language] No \"" + language + "\" translation for \"" + textObject.Name + "\".");
 					continue;
 				}
 
@@ -276,6 +293,7 @@ public class LanguageController : MonoBehaviour
 
 		//keep every entry of the file and add the text components it lacks
 		List<TextObject> textObjects = ReadXml();
+		if(textObjects == null) return;
 		foreach(KeyValuePair<string, Text> textComponent in _textComponents)
 		{
 			if(textObjects.Exists(textObject => textObject.Name == textComponent.Key) == false)

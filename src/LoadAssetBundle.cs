@@ -247,6 +247,7 @@ public class LoadAssetBundle : MonoBehaviour
 			Debug.Log("[Loader] Could not download the bundles file.");
 			Debug.Log("[Loader] Bundles in player prefs: " + PlayerPrefs.GetString("bundles"));
 		}
+		xmlDownloader.Dispose();
 
 		//check if the player prefs has a key, if not give an error
 		if(PlayerPrefs.HasKey("bundles") == false)
@@ -336,6 +337,7 @@ public class LoadAssetBundle : MonoBehaviour
 		if(!string.IsNullOrEmpty(assetLoader.error))
 		{
 			Debug.LogError("[Loader] " + assetLoader.error);
+			downloading = false;
 		}
 		else
 		{
@@ -345,6 +347,7 @@ public class LoadAssetBundle : MonoBehaviour
 		
 		//get the bundle
 		assetBundle = assetLoader.assetBundle;
+		assetLoader.Dispose();
 
 		//continue to load the target in the scene
 		StartCoroutine(LoadTarget());
@@ -374,6 +377,7 @@ public class LoadAssetBundle : MonoBehaviour
 			if(assetBundle.Contains(bundle.DataSetName + "-XML") == false)
 			{
 				Debug.LogError("[Loader] Asset bundle does not contain \"" + bundle.DataSetName + "-XML\".");
+				qcarBehaviour.enabled = false;
 				yield break;
 			}
 
@@ -391,6 +395,7 @@ public class LoadAssetBundle : MonoBehaviour
 			if(File.Exists(Application.persistentDataPath + "/" + bundle.DataSetName + ".xml") == false)
 			{
 				Debug.LogError("[Loader] Could not store the xml file \"" + bundle.DataSetName + ".xml\".");
+				qcarBehaviour.enabled = false;
 				yield break;
 			}
 
@@ -398,6 +403,7 @@ public class LoadAssetBundle : MonoBehaviour
 			if(assetBundle.Contains(bundle.DataSetName + "-DATA") == false)
 			{
 				Debug.LogError("[Loader] Asset bundle does not contain \"" + bundle.DataSetName + "-DATA\".");
+				qcarBehaviour.enabled = false;
 				yield break;
 			}
 
@@ -415,6 +421,7 @@ public class LoadAssetBundle : MonoBehaviour
 			if(File.Exists(Application.persistentDataPath + "/" + bundle.DataSetName + ".dat") == false)
 			{
 				Debug.LogError("[Loader] Could not store the data file \"" + bundle.DataSetName + ".dat\".");
+				qcarBehaviour.enabled = false;
 				yield break;
 			}
 			
@@ -443,6 +450,7 @@ public class LoadAssetBundle : MonoBehaviour
 			if(!dataSet.Load(Application.persistentDataPath + "/" + bundle.DataSetName + ".xml", QCARUnity.StorageType.STORAGE_ABSOLUTE))
 			{
 				Debug.LogError("[Loader] Failed to load data set.");
+				qcarBehaviour.enabled = false;
 				yield break;
 			}
 			
@@ -450,6 +458,7 @@ public class LoadAssetBundle : MonoBehaviour
 			if(!tracker.ActivateDataSet(dataSet))
 			{
 				Debug.LogError("[Loader] Failed to activate data set.");
+				qcarBehaviour.enabled = false;
 				yield break;
 			}
 			
@@ -526,10 +535,10 @@ public class LoadAssetBundle : MonoBehaviour
 				//set the prefab as child of the target tracker
 				newObject.transform.parent = imageTracker.transform;
 			}
-			
-			//set the bundle to be downloaded and loaded
-			bundleLoaded = true;
 		}
+		
+		//set the bundle to be downloaded and loaded
+		bundleLoaded = true;
 		
 		//unload the bundle
 		UnloadBundle();
@@ -575,10 +584,11 @@ public class LoadAssetBundle : MonoBehaviour
 			bundle = bundles.Find(id => id.Id == Globals.APP_VERSION_ID);
 			if(bundle != null)
 			{
-				//store the version, url and checksum
-				version = bundle.Package.AndroidVersion;
-				url = bundle.Package.AndroidUrl;
-				checksum = bundle.Package.AndroidChecksum;
+				//store the version, url and checksum of the download platform
+				bool iOS = downloadPlatform == Platform.iOS;
+				version = iOS ? bundle.Package.IOSVersion : bundle.Package.AndroidVersion;
+				url = iOS ? bundle.Package.IOSUrl : bundle.Package.AndroidUrl;
+				checksum = iOS ? bundle.Package.IOSChecksum : bundle.Package.AndroidChecksum;
 				
 				//build the version label string                
 				versionLabel = "v" + Globals.APP_VERSION_ID + "-" + version + (bundle.Development ? "-DEV" : string.Empty);

@@ -56,7 +56,7 @@ public class RotateTexture
         int ny = (int)Mathf.Floor(y);
 
         // Samples that fall outside the source become transparent.
-        if (nx > tex.width || nx < 0 || ny > tex.height || ny < 0) 
+        if (nx >= tex.width || nx < 0 || ny >= tex.height || ny < 0) 
 			pix = Color.clear;
         else pix = tex.GetPixel(nx, ny);
 

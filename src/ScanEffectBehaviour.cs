@@ -57,7 +57,7 @@ public class ScanEffectBehaviour : MonoBehaviour
 			// At 0.25 per second the texture offset advances one full repeat every 4 seconds.
 			_offset += Time.deltaTime * _speed;
 			_quad.renderer.material.mainTextureOffset = new Vector2(_offset, 0);
-			_particle.transform.position = new Vector3(_offset, 0, 0);
+			_particle.transform.localPosition = new Vector3(_offset, 0, 0);
 		}
 	}
 }

@@ -41,6 +41,7 @@ public class TargetSceneController : MonoBehaviour, ITrackableEventHandler
 
 	private ImageTargetBehaviour _imageTargetBehaviour = null;
 	private float _elapsedWarpDelayTime = 0;
+	private int _warpId = 0;
 	private ScanEffectBehaviour _scanEffectBehaviour = null;
 
 	private UIScanner _scanner = null;
@@ -263,6 +264,7 @@ public class TargetSceneController : MonoBehaviour, ITrackableEventHandler
 	
 	private IEnumerator GrabAndWarp()
 	{
+		int warpId = ++_warpId;
 		_elapsedWarpDelayTime = 0;
 		_isWarping = true;
 		
@@ -272,6 +274,7 @@ public class TargetSceneController : MonoBehaviour, ITrackableEventHandler
 		Globals.UICanvas.enabled = false;
 
 		yield return new WaitForEndOfFrame();
+		Destroy(_texture);
 		_texture = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
 		_texture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
 		_texture.Apply(false);
@@ -280,8 +283,16 @@ public class TargetSceneController : MonoBehaviour, ITrackableEventHandler
 		
 		StartScanEffect();
 		// The frame is warped before the scan delay, so the delay is only visual.
+		Texture2D captured = _texture;
 		_texture = this.ProcessWarp(Helpers.ColorToByteArraySlow(_texture.GetPixels32()), Screen.width, Screen.height);
+		Destroy(captured);
 		yield return new WaitForSeconds(_scanDuration);
+		
+		// A scan started after this one, once tracking came back, owns the flags and the result.
+		if(warpId != _warpId)
+		{
+			yield break;
+		}
 		
 		_isWarping = false;
 		StopScanEffect();
@@ -303,7 +314,9 @@ public class TargetSceneController : MonoBehaviour, ITrackableEventHandler
 		}
 
 		//the trackable is now the warped texture
+		Texture2D warped = _texture;
 		_texture = new RotateTexture().Rotate(_texture, _warpedTextureRotation);
+		Destroy(warped);
 		
 		foreach(Transform child in transform)
 		{

@@ -160,8 +160,8 @@ public class UIController : MonoBehaviour
 
     public void SaveScreenshot()
     {
-        // "hh" is the 12-hour clock, so morning and afternoon times can produce the same filename.
-        string hours = System.DateTime.Now.ToString("hhmmss");
+        // "HH" is the 24-hour clock, so morning and afternoon times give different filenames.
+        string hours = System.DateTime.Now.ToString("HHmmss");
         string dateStr = System.DateTime.Now.ToString("MMddyyyy");
         string filename = "IMG_" + dateStr + "_" + hours;
 
@@ -188,6 +188,9 @@ public class UIController : MonoBehaviour
 
         AndroidJavaObject ajo = new AndroidJavaObject("nl.braretra.camlib.Bridge");
         ajo.Call("TakeNativePicture", parameters);
+        ajo.Dispose();
+        unityActivity.Dispose();
+        unityPlayerObject.Dispose();
 
         bytes = null;
 

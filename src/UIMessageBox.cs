@@ -19,6 +19,7 @@ public class UIMessageBox : MonoBehaviour
 
     public void ShowNoWifiBox()
     {
+        _messageBoxPanel.SetActive(true);
         _cancelButton.SetActive(true);
         _okeButton1.SetActive(true);
         _okeButton0.SetActive(false);
@@ -27,6 +28,7 @@ public class UIMessageBox : MonoBehaviour
 
     public void ShowNoInternetBox()
     {
+        _messageBoxPanel.SetActive(true);
         _cancelButton.SetActive(false);
         _okeButton1.SetActive(false);
         _okeButton0.SetActive(true);
@@ -34,7 +36,7 @@ public class UIMessageBox : MonoBehaviour
     }
 
     /// <summary>
-    /// Hides the panel only; the ShowNo… methods do not activate it again.
+    /// Hides the panel; the ShowNo… methods show it again.
     /// </summary>
     public void ShowNoMessage()
     {

@@ -5,7 +5,7 @@ using Vuforia;
 
 /// <summary>
 /// Scanner screen: owns the hint and photo preview dialogs and turns the Vuforia behaviour on when
-/// shown and off when leaving through the home button.
+/// shown and off when leaving through the home button or the back key.
 /// </summary>
 public class UIScanner : MonoBehaviour {
     [SerializeField]
@@ -50,8 +50,8 @@ public class UIScanner : MonoBehaviour {
     {
         AnalyticsController.Instance.LogScreen("Scanner");
 
-        // The behaviour is only switched on here, so a scanner left by any path other than
-        // HomeButtonEvent keeps tracking.
+        // The behaviour is switched on here and off when the scanner is left by the home button
+        // or the back key.
         if (_behaviour != null && !_behaviour.enabled)
         {
             UnityEngine.Debug.Log("Enabled Scanner");
@@ -84,6 +84,7 @@ public class UIScanner : MonoBehaviour {
     {
         if (Input.GetKeyUp(KeyCode.Escape))
         {
+            StopQCAR();
             _controller.ToTutorial();
         }
     }
@@ -165,6 +166,7 @@ public class UIScanner : MonoBehaviour {
 
     public void OpenPreview()
     {
+        _showHintDialog = false;
         _hintDialog.SetActive(false);
         _previewShare.SetActive(true);
         _previewShareOk.SetActive(false);

@@ -126,6 +126,7 @@ public class UISplash : MonoBehaviour {
                 if(!_xanderVisible)
                 {
                     StartCoroutine(ShowXander(_noDataBox));
+                    www.Dispose();
                     yield break;
                 }
             }
@@ -147,11 +148,13 @@ public class UISplash : MonoBehaviour {
                     _updateBox.SetActive(true);
                 }
                 
+                www.Dispose();
                 yield break;
             }  
         }
 
         UnityEngine.Debug.Log("Start loading asset bundle! : " + www.text);
+        www.Dispose();
         _assetBundleLoader.StartDownloading ();
     }
     

@@ -24,7 +24,7 @@ public class VersionController
             return true;
         }
 
-        if (VersionContainer.LocalVersion.Minor < external.Minor)
+        if (VersionContainer.LocalVersion.Major == external.Major && VersionContainer.LocalVersion.Minor < external.Minor)
         {
             return true;
         }
@@ -40,12 +40,12 @@ public class VersionController
             return true;
         }
 
-        if (VersionContainer.LocalVersion.Minor < external.Minor)
+        if (VersionContainer.LocalVersion.Major == external.Major && VersionContainer.LocalVersion.Minor < external.Minor)
         {
             return true;
         }
 
-        if (VersionContainer.LocalVersion.Build < external.Build)
+        if (VersionContainer.LocalVersion.Major == external.Major && VersionContainer.LocalVersion.Minor == external.Minor && VersionContainer.LocalVersion.Build < external.Build)
         {
             return true;
         }

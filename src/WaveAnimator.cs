@@ -35,8 +35,7 @@ public class WaveAnimator : MonoBehaviour {
         _img.material.SetColor("_waveCol", _color);
         float freq = Random.Range(2f, 7f);
         _img.material.SetFloat("_waveFreq1", freq);
-        // Both lines set _waveFreq1; no value for _waveFreq2 is set in this class.
-        _img.material.SetFloat("_waveFreq1", freq);
+        _img.material.SetFloat("_waveFreq2", freq);
         _img.material.SetFloat("_waveAmp1", _amp1);
         _img.material.SetFloat("_waveAmp2", _amp2);
 
@@ -78,6 +77,6 @@ public class WaveAnimator : MonoBehaviour {
         // Sweeps the frequency between 2 and 7, taking 50 s each way.
         float freq = Mathf.PingPong(Time.time * 0.1f, 5) + 2;
         _img.material.SetFloat("_waveFreq1", freq);
-        _img.material.SetFloat("_waveFreq1", freq);
+        _img.material.SetFloat("_waveFreq2", freq);
     }
 }

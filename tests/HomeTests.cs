@@ -35,13 +35,16 @@ public class HomeTests
 	}
 
 	[Fact]
-	public void StoredBundleListServesOfflineAndVersionFilePicksAnotherBundle()
+	public void StoredBundleListServesOfflineAndVersionFilePicksAnotherBundleAndPlatform()
 	{
-		using (Host host = new Host())
+		using (Host host = new Host(h => h.ServerFile("bundles.xml", s => s.Replace("<AndroidVersion>", "<IOSUrl>Pages-iOS.unity3d</IOSUrl><IOSVersion>2</IOSVersion><AndroidVersion>"))))
 		{
 			host.Do("wait 2");
 			Assert.Contains("<Bundle Id=\"1001\"", PlayerPrefs.GetString("bundles"));
 			Assert.Equal("v1001-1", host.Loader().Version);
+			Scenes.Field(host.Loader(), "downloadPlatform").SetValue(host.Loader(), LoadAssetBundle.Platform.iOS);
+			Assert.Equal(LoadAssetBundle.UpdateState.New, host.Loader().DownloadAvailable());
+			Assert.Equal("v1001-2", host.Loader().Version);
 
 			host.Settings.Network = NetworkReachability.NotReachable;
 			host.Restart();

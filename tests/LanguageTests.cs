@@ -33,6 +33,12 @@ public class LanguageTests
 			host.Do("wait 1");
 			Assert.Contains("[Language] Choosen fallback language: English", host.Log);
 			Assert.Equal("Point the camera at a colouring page.", Text("ViewfinderText"));
+
+			File.Delete(host.LanguageFile);
+			host.Do("tap Language LoadXml Dutch");
+			Assert.Contains("Error: [Language] Could not read the XML file", host.Log);
+			Assert.DoesNotContain("Exception", host.Log);
+			Assert.Equal("Point the camera at a colouring page.", Text("ViewfinderText"));
 		}
 	}
 

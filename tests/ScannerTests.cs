@@ -31,6 +31,7 @@ public class ScannerTests
 			Assert.Equal(new[] { "Scanner" }, Host.Screens());
 			host.Do("key escape");
 			Assert.Equal(new[] { "Tutorial" }, Host.Screens());
+			Assert.False(Camera().enabled);
 			host.Do("key escape");
 			Assert.True(Player.Quitting);
 		}
@@ -100,6 +101,14 @@ public class ScannerTests
 			host.Do("track page1", "wait 4");
 			Assert.True(Prefab().activeSelf);
 			Assert.NotNull(Page());
+		}
+		using (Host host = new Host())
+		{
+			// Lost and found again mid-scan: only the scan begun after it, ending at about 4.7 s, shows the scene.
+			host.Do("wait 2", "tap Tutorial PlayButtonEvent", Host.PageFrame, "track page1", "wait 1.5", "lose page1", "track page1", "wait 2.5");
+			Assert.False(Prefab().activeSelf);
+			host.Do("wait 1");
+			Assert.True(Prefab().activeSelf);
 		}
 	}
 

@@ -124,6 +124,8 @@ public class WidgetTests
 		Assert.Equal("No internet connection!", label.text);
 		box.ShowNoMessage();
 		Assert.False(panel.activeSelf);
+		box.ShowNoWifiBox();
+		Assert.True(panel.activeSelf);
 	}
 
 	[Fact]
@@ -209,6 +211,7 @@ public class WidgetTests
 		Assert.True(VersionController.MinorUpdate(new Version("1.9")));
 		Assert.True(VersionController.MinorUpdate(new Version("2.0")));
 		Assert.False(VersionController.MinorUpdate(new Version("1.8.99999")));
+		Assert.False(VersionController.MinorUpdate(new Version("0.9")));
 		Assert.True(VersionController.MajorUpdate(new Version("2.0")));
 		Assert.False(VersionController.MajorUpdate(new Version("1.9")));
 		Version local = VersionContainer.LocalVersion;

@@ -192,7 +192,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>Loads file:// URLs, plain paths and http:// URLs at once; error is set on a failure.</summary>
-	public class WWW : YieldInstruction
+	public class WWW : YieldInstruction, IDisposable
 	{
 		private static readonly HttpClient _http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 		private AssetBundle _bundle;
@@ -219,6 +219,8 @@ namespace UnityEngine
 			}
 			catch (Exception e) { error = (e.InnerException ?? e).Message; }
 		}
+
+		public void Dispose() { bytes = null; _bundle = null; }
 
 		/// <summary>Keeps the bytes in a cache folder, keyed by url and version; a non-zero crc must be the CRC-32 of the bytes.</summary>
 		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc)
