@@ -196,7 +196,7 @@ public class DataPackage
     /// <summary>
     /// The checksum fields are unsigned, so a negative value in the XML fails deserialization.
     /// </summary>
-    private uint ioSChecksum;
+    private uint iOSChecksum;
 
     private string androidUrl;
     private int androidVersion;
@@ -224,8 +224,8 @@ public class DataPackage
     [XmlElement]
     public uint IOSChecksum
     {
-        get { return ioSChecksum; }
-        set { ioSChecksum = value; }
+        get { return iOSChecksum; }
+        set { iOSChecksum = value; }
     }
 
     //AndroidUrl

@@ -140,25 +140,25 @@ public class LanguageController : MonoBehaviour
 		//create the serializer
 		XmlSerializer deserializer = new XmlSerializer(typeof(List<TextObject>));
 
-		//the WWWForm object used to load text from a url, only Android's path holds its own scheme
-		WWW wwwForm = new WWW(Application.platform == RuntimePlatform.Android ? XmlPath : "file://" + XmlPath);
+		//the WWW object used to load text from a url, only Android's path holds its own scheme
+		WWW www = new WWW(Application.platform == RuntimePlatform.Android ? XmlPath : "file://" + XmlPath);
 
 		//wait for the file to load
-		while(wwwForm.isDone == false)
+		while(www.isDone == false)
 		{
 		}
 
 		//stop if the file could not be read
-		if(!string.IsNullOrEmpty(wwwForm.error))
+		if(!string.IsNullOrEmpty(www.error))
 		{
-			Debug.LogError("[Language] Could not read the XML file: " + wwwForm.error);
-			wwwForm.Dispose();
+			Debug.LogError("[Language] Could not read the XML file: " + www.error);
+			www.Dispose();
 			return null;
 		}
 
 		//create a stream
-		var stream = new StringReader(wwwForm.text);
-		wwwForm.Dispose();
+		var stream = new StringReader(www.text);
+		www.Dispose();
 
 		//deserialize the text objects
 		List<TextObject> textObjects = deserializer.Deserialize(stream) as List<TextObject>;

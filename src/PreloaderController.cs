@@ -74,8 +74,8 @@ public class PreloaderController : MonoBehaviour
             float angle = 2 * Mathf.PI / _numberOfDots * i;
             Vector2 position = new Vector2(_offset * Mathf.Cos(angle), _offset * Mathf.Sin(angle));
 
-            GameObject gameObject = new GameObject("Dot (" + i + ")");
-            RectTransform rectTransform = gameObject.AddComponent<RectTransform>();
+            GameObject dot = new GameObject("Dot (" + i + ")");
+            RectTransform rectTransform = dot.AddComponent<RectTransform>();
 
             rectTransform.SetParent(transform, false);
             rectTransform.localPosition = position;
@@ -85,7 +85,7 @@ public class PreloaderController : MonoBehaviour
 
             _dots.Add(rectTransform);
 
-            Image image = gameObject.AddComponent<Image>();
+            Image image = dot.AddComponent<Image>();
             image.sprite = _dotSprite;
             // _dotColors needs at least _numberOfDots entries or this index throws.
             image.color = _dotColors[i];

@@ -11,7 +11,7 @@ public class PreviewScaler : MonoBehaviour {
     // Use this for initialization
     void Start () {
         float x = 0;
-        float y = 1f;
+        float width = 1f;
         float texAspect = 4f / 3f; 
         Vector2 screenSize = GameObject.Find("Canvas").GetComponent<RectTransform>().sizeDelta;
         float screenAspect = screenSize.x / screenSize.y;
@@ -21,9 +21,9 @@ public class PreviewScaler : MonoBehaviour {
         {
             texAspect /= screenAspect;
             x = (1f - texAspect) * 0.5f;
-            y = texAspect;
+            width = texAspect;
         }
         RawImage image = GetComponent<RawImage>();
-        image.uvRect = new Rect(x, 0, y, 1f);       
+        image.uvRect = new Rect(x, 0, width, 1f);       
     }
 }

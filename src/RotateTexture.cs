@@ -13,13 +13,13 @@ public class RotateTexture
         float new_x, new_y;
         float ox, oy, dx, dy, yx, yy;
 
-        int w2 = tex.width;
-        int h2 = tex.height;
+        int width = tex.width;
+        int height = tex.height;
 
         // The sampling origin is the rotated corner offset plus the center. For 100x100 at 90
         // degrees: rot_x(90, -50, -50) = 50, plus 50 = 100.
-        ox = rot_x(angle, -w2 * 0.5f, -h2 * 0.5f) + w2 * 0.5f;
-	    oy = rot_y(angle, -w2 * 0.5f, -h2 * 0.5f) + h2 * 0.5f;
+        ox = rot_x(angle, -width * 0.5f, -height * 0.5f) + width * 0.5f;
+	    oy = rot_y(angle, -width * 0.5f, -height * 0.5f) + height * 0.5f;
         dx = rot_x(angle, 1, 0);
         dy = rot_y(angle, 1, 0);
         yx = rot_x(angle, 0, 1);
@@ -36,7 +36,7 @@ public class RotateTexture
                 new_x += dx;
                 new_y += dy;
                 // The x sample is mirrored against the width.
-                rotImage.SetPixel((int)Mathf.Floor(x), (int)Mathf.Floor(y), getPixel(tex, w2 - new_x, new_y));
+                rotImage.SetPixel((int)Mathf.Floor(x), (int)Mathf.Floor(y), getPixel(tex, width - new_x, new_y));
             }
             ox += yx;
             oy += yy;

@@ -58,10 +58,10 @@ public class TargetSceneController : MonoBehaviour, ITrackableEventHandler
 			Debug.LogError("ImageTargetBehaviour is missing");
 		}
 		
-		GameObject UIController = GameObject.Find("Canvas");
-		if(UIController != null) 
+		GameObject canvas = GameObject.Find("Canvas");
+		if(canvas != null) 
 		{
-			global::UIController ui = UIController.GetComponent<global::UIController>();
+			UIController ui = canvas.GetComponent<UIController>();
 			if(ui != null)
 			{
 				_viewfinder = ui.GetViewfinder();

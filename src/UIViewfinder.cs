@@ -27,7 +27,7 @@ public class UIViewfinder : MonoBehaviour {
     private float _firstHintDelay = 5.0f;
     [SerializeField]
     private float _hintDelay = 15.0f;
-    private bool _fistHint = true;
+    private bool _firstHint = true;
     private bool _showHint = true;
 
     [SerializeField]
@@ -88,7 +88,7 @@ public class UIViewfinder : MonoBehaviour {
             {
                 // The first hint waits 5 s by default and later ones 15 s; the first-hint flag
                 // clears only after tracking has been gained.
-                if (_hintProgress > _hintDelay || (_fistHint && _hintProgress > _firstHintDelay))
+                if (_hintProgress > _hintDelay || (_firstHint && _hintProgress > _firstHintDelay))
                 {
 
                     _scanner.OpenHint();
@@ -142,6 +142,6 @@ public class UIViewfinder : MonoBehaviour {
     {
         _scanner.CloseHint();
         _hintProgress = 0;
-        _fistHint = false;
+        _firstHint = false;
     }
 }
