@@ -9,9 +9,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 
-#if UNITY_EDITOR
-#endif
-
 public class LanguageController : MonoBehaviour
 {
 	#region Properties

@@ -5,8 +5,8 @@ using System.Runtime.InteropServices;
 
 public class PerspectiveWarpController
 {
-	[System.Runtime.InteropServices.DllImport ("PerspectiveWarp")] private static extern int GetBytesPerPixel();
-	[System.Runtime.InteropServices.DllImport ("PerspectiveWarp")] private static extern IntPtr Warp(IntPtr inputImage, int inputImageWidth, int inputImageHeight, IntPtr cornersData, int numCorners, int outputImageWidth, int outputImageHeight);		
+	[DllImport ("PerspectiveWarp")] private static extern int GetBytesPerPixel();
+	[DllImport ("PerspectiveWarp")] private static extern IntPtr Warp(IntPtr inputImage, int inputImageWidth, int inputImageHeight, IntPtr cornersData, int numCorners, int outputImageWidth, int outputImageHeight);		
 	
 	/// <summary>
 	/// Class that will hold the 4 corners of the image we want to warp

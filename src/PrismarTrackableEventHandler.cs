@@ -40,7 +40,7 @@ public class PrismarTrackableEventHandler : MonoBehaviour, ITrackableEventHandle
 		if (_hasTracking)
 		{
 			//controleren als het object volledig uit beeld is, trackingLost
-			Camera cam = Camera.main.camera;
+			Camera cam = Camera.main;
 			Plane[] planes = GeometryUtility.CalculateFrustumPlanes(cam);
 
 			// Fully outside hides and fully inside shows. A partly visible box matches neither

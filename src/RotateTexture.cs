@@ -36,7 +36,7 @@ public class RotateTexture
                 new_x += dx;
                 new_y += dy;
                 // The x sample is mirrored against the width.
-                rotImage.SetPixel((int)Mathf.Floor(x), (int)Mathf.Floor(y), getPixel(tex, width - new_x, new_y));
+                rotImage.SetPixel(x, y, getPixel(tex, width - new_x, new_y));
             }
             ox += yx;
             oy += yy;

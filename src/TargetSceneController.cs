@@ -401,20 +401,20 @@ public class TargetSceneController : MonoBehaviour, ITrackableEventHandler
 		Camera camera = Globals.ARCamera;
 		PerspectiveWarpController.Corners corners = new PerspectiveWarpController.Corners();
 		
-		Vector2 screenPoint = (Vector2)camera.WorldToScreenPoint(center + topOffset - rightOffset);
+		Vector2 screenPoint = camera.WorldToScreenPoint(center + topOffset - rightOffset);
 		// Screen y runs bottom-up, so it is flipped to a top-down image row.
 		screenPoint.y = height - screenPoint.y;
 		corners.topLeft = screenPoint;
 		
-		screenPoint = (Vector2)camera.WorldToScreenPoint(center + topOffset + rightOffset);
+		screenPoint = camera.WorldToScreenPoint(center + topOffset + rightOffset);
 		screenPoint.y = height - screenPoint.y;
 		corners.topRight = screenPoint;
 		
-		screenPoint = (Vector2)camera.WorldToScreenPoint(center - topOffset + rightOffset);
+		screenPoint = camera.WorldToScreenPoint(center - topOffset + rightOffset);
 		screenPoint.y = height - screenPoint.y;
 		corners.bottomRight = screenPoint;
 		
-		screenPoint = (Vector2)camera.WorldToScreenPoint(center - topOffset -  rightOffset);
+		screenPoint = camera.WorldToScreenPoint(center - topOffset -  rightOffset);
 		screenPoint.y = height - screenPoint.y;
 		corners.bottomLeft = screenPoint;
 

@@ -231,7 +231,7 @@ public class UIController : MonoBehaviour
         }
     }
 
-    System.Collections.IEnumerator ResetAllScannables()
+    IEnumerator ResetAllScannables()
     {
         _wiping = true;
 

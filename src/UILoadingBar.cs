@@ -147,18 +147,15 @@ public class UILoadingBar : MonoBehaviour
         // value.
         if (_currentLoadingValue <= 0)
         {
-            string stringReplacement = _loadingInitLabel.Replace("[%]", Mathf.Round(_currentLoadingValue).ToString());
-            _loadingText.text = stringReplacement;
+            _loadingText.text = _loadingInitLabel.Replace("[%]", Mathf.Round(_currentLoadingValue).ToString());
         }
         else if (_currentLoadingValue >= 100)
         {
-            string stringReplacement = _loadingCompleteLabel.Replace("[%]", Mathf.Round(_currentLoadingValue).ToString());
-            _loadingText.text = stringReplacement;
+            _loadingText.text = _loadingCompleteLabel.Replace("[%]", Mathf.Round(_currentLoadingValue).ToString());
         }
         else
         {
-            string stringReplacement = _loadingLabel.Replace("[%]", Mathf.Round(_currentLoadingValue).ToString());
-            _loadingText.text = stringReplacement;
+            _loadingText.text = _loadingLabel.Replace("[%]", Mathf.Round(_currentLoadingValue).ToString());
         }
 
         // Linear map, e.g. 50 between -200 and 0 gives -100.

@@ -54,7 +54,7 @@ public class UIScanner : MonoBehaviour {
         // or the back key.
         if (_behaviour != null && !_behaviour.enabled)
         {
-            UnityEngine.Debug.Log("Enabled Scanner");
+            Debug.Log("Enabled Scanner");
             _behaviour.enabled = true;
         }
 
@@ -75,7 +75,7 @@ public class UIScanner : MonoBehaviour {
     {
         if (_behaviour != null)
         {
-            UnityEngine.Debug.Log("Disable Scanner");
+            Debug.Log("Disable Scanner");
             _behaviour.enabled = false;
         }
     }

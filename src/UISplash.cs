@@ -153,7 +153,7 @@ public class UISplash : MonoBehaviour {
             }  
         }
 
-        UnityEngine.Debug.Log("Start loading asset bundle! : " + www.text);
+        Debug.Log("Start loading asset bundle! : " + www.text);
         www.Dispose();
         _assetBundleLoader.StartDownloading ();
     }
@@ -163,11 +163,11 @@ public class UISplash : MonoBehaviour {
         switch (Application.internetReachability)
         {
             case NetworkReachability.NotReachable:
-                UnityEngine.Debug.Log("Internet: None");
+                Debug.Log("Internet: None");
                 StartLoading(false); // Load from device
                 break;
             case NetworkReachability.ReachableViaCarrierDataNetwork:
-                UnityEngine.Debug.Log("Internet: Mobile Carrier");
+                Debug.Log("Internet: Mobile Carrier");
                 if(!_xanderVisible)
                 {
                     StartCoroutine(ShowXander(_internetBox));
@@ -178,7 +178,7 @@ public class UISplash : MonoBehaviour {
                 }
                 break;   
             case NetworkReachability.ReachableViaLocalAreaNetwork:
-                UnityEngine.Debug.Log("Internet: WiFi");
+                Debug.Log("Internet: WiFi");
                 StartLoading(true);
                 break;
         }

@@ -34,18 +34,18 @@ public class UITutorial : MonoBehaviour {
 		// same length.
 		if (_slides.Length == 0 || _slideButtons.Length == 0)
 		{
-			UnityEngine.Debug.LogError("Buttons and/or images not set!");
+			Debug.LogError("Buttons and/or images not set!");
 			// A disabled component still receives OnEnable calls from SetActive, where ChangeSlide
 			// can go out of range.
 			enabled = false;
 		} else if(_slides.Length != _slideButtons.Length)
 		{
-			UnityEngine.Debug.LogError("Not the same amount of buttons as images");
+			Debug.LogError("Not the same amount of buttons as images");
 			enabled = false;
 		}
 		if(_playButton == null)
 		{
-			UnityEngine.Debug.LogError("Play button is not set!");
+			Debug.LogError("Play button is not set!");
 			enabled = false;
 		}
 	}
@@ -87,8 +87,8 @@ public class UITutorial : MonoBehaviour {
 		_slides[_slideIndex].SetActive(true);
 		_slideButtons[_slideIndex].SetActive(true);
 
-		_prevButton.SetActive (_slideIndex == 0 ? false : true);
-		_nextButton.SetActive (_slideIndex+1 == _slides.Length ? false : true);
+		_prevButton.SetActive (_slideIndex != 0);
+		_nextButton.SetActive (_slideIndex+1 != _slides.Length);
 
 		// Reaching the last slide stores completion, so later launches show the play button
 		// straight away.
