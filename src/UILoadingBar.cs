@@ -67,7 +67,7 @@ public class UILoadingBar : MonoBehaviour
         }
         set
         {
-            _currentLoadingValue = Mathf.Clamp(value, 0, 100);
+            _currentLoadingValue = Mathf.Clamp(value, 0, _maxLoadingValue);
         }
     }
 
@@ -149,7 +149,7 @@ public class UILoadingBar : MonoBehaviour
         {
             _loadingText.text = _loadingInitLabel.Replace("[%]", Mathf.Round(_currentLoadingValue).ToString());
         }
-        else if (_currentLoadingValue >= 100)
+        else if (_currentLoadingValue >= _maxLoadingValue)
         {
             _loadingText.text = _loadingCompleteLabel.Replace("[%]", Mathf.Round(_currentLoadingValue).ToString());
         }
@@ -161,7 +161,7 @@ public class UILoadingBar : MonoBehaviour
         // Linear map, e.g. 50 between -200 and 0 gives -100.
         _currentXValue = MapValues(_currentLoadingValue, 0, _maxLoadingValue, _minXValue, _maxXValue);
         _barProgressRectTransform.localPosition = new Vector3(_currentXValue, _cachedY);
-        _barProgressImage.color = Color.Lerp(_barProgressStartColor, _barProgressEndColor, _currentLoadingValue / 100f);
+        _barProgressImage.color = Color.Lerp(_barProgressStartColor, _barProgressEndColor, _currentLoadingValue / _maxLoadingValue);
     }
 
     private void HandleBarBackground()
