@@ -323,9 +323,7 @@ public class LanguageController : MonoBehaviour
 		string date = String.Format("{0:yyyy'-'MM'-'dd HHmmss}", now);
 
 		//create the old path
-		string oldPath = Application.streamingAssetsPath + Path.DirectorySeparatorChar +
-			"languages" + Path.DirectorySeparatorChar +
-			"languages.xml";
+		string oldPath = XmlPath;
 
 		//create the new path
 		string newPath = Application.dataPath + 
